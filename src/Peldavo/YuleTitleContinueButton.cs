@@ -1,0 +1,71 @@
+using Naninovel;
+using Naninovel.UI;
+using UnityEngine;
+
+namespace Peldavo
+{
+    /// <summary>
+    /// Implementation of the title menu continue button.
+    /// </summary>
+    public class YuleTitleContinueButton : ScriptableButton
+    {
+        /// <summary>
+        /// The continue button hides itself when no save exists and opens the save-load UI in its
+        /// last load mode.
+        /// </summary>
+        private IStateManager stateManager;
+        private IUIManager uiManager;
+
+        protected override void Awake()
+        {
+            base.Awake();
+
+            stateManager = Engine.GetService<IStateManager>();
+            uiManager = Engine.GetService<IUIManager>();
+        }
+        protected override void Start()
+        {
+            base.Start();
+            // Do not show continue button when there are no saved games.
+            ControlInteractability(null);
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            stateManager.GameSlotManager.OnSaved += ControlInteractability;
+            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
+            stateManager.GameSlotManager.OnSaved -= ControlInteractability;
+            stateManager.GameSlotManager.OnDeleted -= ControlInteractability;
+        }
+
+        protected override void OnButtonClick()
+        {
+            var saveLoadUI = uiManager.GetUI<ISaveLoadUI>();
+            // Without a save-load UI, the click does nothing.
+            if (saveLoadUI == null)
+            {
+                return;
+            }
+
+            var saveLoadDefaultMode = saveLoadUI.GetLastLoadMode();
+            saveLoadUI.PresentationMode = saveLoadDefaultMode;
+            saveLoadUI.Show();
+        }
+
+        /// <summary>
+        /// slotId is ignored, and the whole object is deactivated rather than disabled. Because
+        /// deactivating runs OnDisable, the save and delete handlers are removed until the object
+        /// is enabled again.
+        /// </summary>
+        private void ControlInteractability(string slotId)
+        {
+            gameObject.SetActive(stateManager.AnyGameSaveExists);
+        }
+    }
+}
