@@ -1,7 +1,6 @@
 using Naninovel;
 using Naninovel.UI;
 using Naninovel.Commands;
-using Naninovel.Commands.Goto;
 using UnityEngine;
 
 // Our custom state manager will not destroy the previous GameObject, this is important to sync save game.

@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using MyUtils;
 using Naninovel;
 using Naninovel.UI;
 using DG.Tweening;
-using static CarController;
 
 public enum Fx
 {

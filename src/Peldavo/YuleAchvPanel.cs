@@ -6,7 +6,6 @@ using Naninovel.UI;
 using Naninovel.Commands;
 using Naninovel;
 using System.Collections.Generic;
-using Naninovel.Runtime.UI;
 
 namespace Peldavo
 {
@@ -56,6 +55,7 @@ namespace Peldavo
             this.scriptManager = Engine.GetService<IScriptManager>();
             this.textManager = Engine.GetService<ITextManager>();
             this.localizeManager = Engine.GetService<ILocalizationManager>();
+            this.localizeManager.OnLocaleChanged += HandleLanguageChanged;
             // achvIds is filled here on every enable, so it is set before OnOpenPanel or a
             // language change indexes it in InitButtons.
             this.InitButtonMetadata();
@@ -68,6 +68,7 @@ namespace Peldavo
         public void OnDisable()
         {
             base.OnDisable();
+            this.localizeManager.OnLocaleChanged -= HandleLanguageChanged;
         }
 
         /// <summary>

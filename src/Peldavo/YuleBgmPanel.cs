@@ -6,7 +6,6 @@ using Naninovel.UI;
 using Naninovel.Commands;
 using Naninovel;
 using System.Collections.Generic;
-using Naninovel.Runtime.UI;
 
 namespace Peldavo
 {
@@ -52,6 +51,7 @@ namespace Peldavo
 
             this.textManager = Engine.GetService<ITextManager>();
             this.localizeManager = Engine.GetService<ILocalizationManager>();
+            this.localizeManager.OnLocaleChanged += HandleLanguageChanged;
             this.variableManager = Engine.GetService<ICustomVariableManager>();
             // The lookup tables are rebuilt on each enable; fresh dictionaries mean re-enabling
             // does not run into duplicate keys.
@@ -65,6 +65,7 @@ namespace Peldavo
         public void OnDisable()
         {
             base.OnDisable();
+            this.localizeManager.OnLocaleChanged -= HandleLanguageChanged;
         }
 
         public void OnOpenPanel()

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Naninovel;
 using Naninovel.UI;
-using Naninovel.Runtime.UI;
 
 namespace Peldavo
 {
@@ -31,7 +30,7 @@ namespace Peldavo
         {
 
             var data = SlotData[itemIndex];
-            slot.Bind(data);
+            slot.Bind(data, viewerPanel);
         }
 
     }

@@ -14,13 +14,13 @@ namespace Peldavo
         /// The getter always reports QuickLoad, and any mode assigned here is replaced by
         /// QuickLoad.
         /// </summary>
-        public new SaveLoadUIPresentationMode PresentationMode
+        public override SaveLoadUIPresentationMode PresentationMode
         {
             get => SaveLoadUIPresentationMode.QuickLoad;
             set => SetPresentationMode(SaveLoadUIPresentationMode.QuickLoad);
         }
 
-        public virtual SaveLoadUIPresentationMode GetLastLoadMode()
+        public override SaveLoadUIPresentationMode GetLastLoadMode()
         {
             return SaveLoadUIPresentationMode.QuickLoad;
         }

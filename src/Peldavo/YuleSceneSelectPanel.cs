@@ -4,7 +4,6 @@ using System.Linq;
 using Naninovel;
 using Naninovel.UI;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 
 namespace Peldavo
@@ -45,12 +44,14 @@ namespace Peldavo
             scriptManager = Engine.GetService<IScriptManager>();
             textManager = Engine.GetService<ITextManager>();
             localizeManager = Engine.GetService<ILocalizationManager>();
+            localizeManager.OnLocaleChanged += HandleLanguageChanged;
             InitScenarios();
         }
 
         public void OnDisable()
         {
             base.OnDisable();
+            localizeManager.OnLocaleChanged -= HandleLanguageChanged;
         }
 
         public void OnOpenPanel()

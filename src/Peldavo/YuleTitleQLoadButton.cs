@@ -5,7 +5,6 @@ using UnityEngine.Networking;
 using Naninovel;
 using Naninovel.Commands;
 using Naninovel.UI;
-using Naninovel.FX;
 using TMPro;
 namespace Peldavo {
     /// <summary>

@@ -4,7 +4,6 @@ using UnityEngine.Networking;
 using Naninovel;
 using Naninovel.Commands;
 using Naninovel.UI;
-using Naninovel.FX;
 using UnityEngine.UI;
 using TMPro;
 
