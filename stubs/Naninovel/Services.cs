@@ -232,10 +232,10 @@ public class ResourceLoader<T> : IResourceLoader<T> where T : UnityEngine.Object
 
     public string PathPrefix { get; }
 
-    // Paths relative to the prefix, without extension, of the files under UnityHost.ResourcesRoot/PathPrefix.
+    // Paths relative to the prefix, without extension, of the files under UnityHost.ResourcesRoot/Naninovel/PathPrefix.
     public UniTask<IReadOnlyCollection<string>> LocateAsync(string path = null)
     {
-        var root = Path.Combine(UnityHost.ResourcesRoot ?? "", PathPrefix);
+        var root = Path.Combine(UnityHost.ResourcesRoot ?? "", "Naninovel", PathPrefix);
         var folder = Path.Combine(root, path ?? "");
         IReadOnlyCollection<string> paths = !Directory.Exists(folder) ? Array.Empty<string>()
             : Directory.GetFiles(folder, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".meta"))
@@ -244,7 +244,7 @@ public class ResourceLoader<T> : IResourceLoader<T> where T : UnityEngine.Object
         return UniTask.FromResult(paths);
     }
 
-    public UniTask<T> LoadAsync(string path) => UniTask.FromResult(Resources.Load<T>(PathPrefix + "/" + path));
+    public UniTask<T> LoadAsync(string path) => UniTask.FromResult(Resources.Load<T>("Naninovel/" + PathPrefix + "/" + path));
 }
 
 public static class ObjectUtils
