@@ -66,6 +66,7 @@ namespace Start
                 case "hover": Hover(arg); break;
                 case "locale": ((LocalizationManager)Engine.GetService<ILocalizationManager>()).SelectLocaleAsync(arg).Forget(); break;
                 case "enter": Enter(words[1], words.Length > 2 ? words[2] : ""); break;
+                case "select": Select(words[1], words.Length > 2 ? words[2] : ""); break;
                 case "show": Show(arg); break;
                 case "quit":
                     UnityHost.Quit();
@@ -126,6 +127,15 @@ namespace Start
             if (input != null) input.text = text + "\n";
         }
 
+        // Picks a dropdown's option by its text, as a player opens the list and clicks the option.
+        static void Select(string field, string option)
+        {
+            var dropdown = Find(field)?.GetComponent<Dropdown>();
+            var index = dropdown?.options.FindIndex(o => o.text == option) ?? -1;
+            if (index < 0) Debug.Log("No option " + option);
+            else dropdown.value = index;
+        }
+
         // Prints what a player would see of an object.
         static void Show(string name)
         {
@@ -137,7 +147,7 @@ namespace Start
             var ui = go.GetComponent<CustomUI>();
             var bar = go.GetComponent<ProgressBarPro>();
             Console.WriteLine($"[show] {name} active={go.activeInHierarchy} pos={go.transform.position}"
-                + (sprite != null ? $" sprite={sprite.sprite?.name} shown={sprite.enabled} alpha={sprite.material.color.a:0.##}" : "")
+                + (sprite != null ? $" sprite={sprite.sprite?.name} shown={sprite.enabled} alpha={sprite.material.color.a:0.##} tint={sprite.color.r:0.##}" : "")
                 + (image != null ? $" image={image.sprite?.name}" : "")
                 + (ui != null ? $" visible={ui.Visible}" : "")
                 + (bar != null ? $" value={bar.Value:0.##}" : "")

@@ -12,7 +12,7 @@ namespace Tests
     public sealed class Game
     {
         readonly string dir = Directory.CreateTempSubdirectory("yule").FullName;
-        string scripts;
+        string scripts, resources;
 
         public string Prefs => Path.Combine(dir, "prefs.json");
 
@@ -25,6 +25,26 @@ namespace Tests
             return this;
         }
 
+        // Plays with a copy of src/Resources plus these files (path under it, text; null text: a blank image).
+        public Game WithResources(params (string path, string text)[] files)
+        {
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!Directory.Exists(Path.Combine(root.FullName, "src", "Resources"))) root = root.Parent;
+            var from = Path.Combine(root.FullName, "src", "Resources");
+            resources = Path.Combine(dir, "resources");
+            var blank = Path.Combine(from, "TripResource", "UI", "map_btn_not_visit.png");
+            var all = Directory.GetFiles(from, "*", SearchOption.AllDirectories).Select(f => (Path.GetRelativePath(from, f), (string)null, f))
+                .Concat(files.Select(f => (f.path, f.text, blank)));
+            foreach (var (path, text, copy) in all)
+            {
+                var to = Path.Combine(resources, path);
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                if (text != null) File.WriteAllText(to, text);
+                else File.Copy(copy, to, true);
+            }
+            return this;
+        }
+
         public string Play(params string[] lines) => Run("", lines);
 
         public string PlayDev(params string[] lines) => Run(" --dev", lines);
@@ -32,7 +52,7 @@ namespace Tests
         string Run(string options, string[] lines)
         {
             var start = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Start.dll")}\" --prefs \"{Prefs}\"{options}"
-                + (scripts != null ? $" --scripts \"{scripts}\"" : ""))
+                + (scripts != null ? $" --scripts \"{scripts}\"" : "") + (resources != null ? $" --resources \"{resources}\"" : ""))
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,

@@ -21,8 +21,6 @@ namespace Peldavo
             base.Awake();
 
             stateManager = Engine.GetService<IStateManager>();
-            stateManager.GameSlotManager.OnSaved += ControlInteractability;
-            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
             uiManager = Engine.GetService<IUIManager>();
         }
         protected override void Start()
@@ -32,9 +30,16 @@ namespace Peldavo
             ControlInteractability(null);
         }
 
-        protected override void OnDestroy()
+        protected override void OnEnable()
         {
-            base.OnDestroy();
+            base.OnEnable();
+            stateManager.GameSlotManager.OnSaved += ControlInteractability;
+            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
             stateManager.GameSlotManager.OnSaved -= ControlInteractability;
             stateManager.GameSlotManager.OnDeleted -= ControlInteractability;
         }
@@ -54,8 +59,9 @@ namespace Peldavo
         }
 
         /// <summary>
-        /// slotId is ignored, and the whole object is deactivated rather than disabled. The save and
-        /// delete handlers stay registered while it is inactive, so a later save shows it again.
+        /// slotId is ignored, and the whole object is deactivated rather than disabled. Because
+        /// deactivating runs OnDisable, the save and delete handlers are removed until the object
+        /// is enabled again.
         /// </summary>
         private void ControlInteractability(string slotId)
         {

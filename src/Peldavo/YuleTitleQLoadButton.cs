@@ -19,8 +19,6 @@ namespace Peldavo {
         {
             base.Awake();
             stateManager = Engine.GetService<Naninovel.IStateManager>();
-            stateManager.GameSlotManager.OnSaved += ControlInteractability;
-            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
             uiManager = Engine.GetService<Naninovel.IUIManager>();
         }
 
@@ -32,9 +30,18 @@ namespace Peldavo {
             ControlInteractability(null);
         }
 
-        protected override void OnDestroy()
+        protected override void OnEnable()
         {
-            base.OnDestroy();
+            base.OnEnable();
+            // Deactivating the object runs OnDisable, so once hidden the button stops listening
+            // until something enables it again.
+            stateManager.GameSlotManager.OnSaved += ControlInteractability;
+            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
+        }
+
+        protected override void OnDisable()
+        {
+            base.OnDisable();
             stateManager.GameSlotManager.OnSaved -= ControlInteractability;
             stateManager.GameSlotManager.OnDeleted -= ControlInteractability;
         }

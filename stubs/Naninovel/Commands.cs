@@ -1,4 +1,4 @@
-// Stand-in for Naninovel's built-in commands @bgm, @stopBgm, @toast, @openURL, @unlock, @showUI, @goto (Naninovel.Commands).
+// Stand-in for Naninovel's built-in commands @bgm, @stopBgm, @toast, @openURL, @unlock, @showUI, @goto, @set (Naninovel.Commands).
 using UnityEngine;
 
 namespace Naninovel.Commands;
@@ -105,5 +105,21 @@ public class Goto : Command
             return;
         }
         await player.PreloadAndPlayAsync(scriptName, dot < 0 ? null : path.Substring(dot + 1));
+    }
+}
+
+// `@set name=value`: sets that custom variable (a quoted value loses its quotes).
+[CommandAlias("set")]
+public class SetCustomVariable : Command
+{
+    [ParameterAlias(NamelessParameterAlias)]
+    public StringParameter Expression;
+
+    public override UniTask ExecuteAsync(AsyncToken asyncToken = default)
+    {
+        var eq = Assigned(Expression) ? Expression.Value.IndexOf('=') : -1;
+        if (eq > 0) Engine.GetService<ICustomVariableManager>().SetVariableValue(Expression.Value[..eq].Trim(), Expression.Value[(eq + 1)..].Trim().Trim('"'));
+        else Debug.LogError("@set needs name=value.");
+        return UniTask.CompletedTask;
     }
 }

@@ -105,7 +105,7 @@ public class ScriptPlayer : IScriptPlayer
 }
 
 // Runs the lines in order: `@alias ...` runs the command (awaited), `# label` and `; comment` lines are skipped,
-// other lines are printed with their {expressions} replaced.
+// other lines are printed with their {expressions} replaced, one frame each.
 public class ScriptPlaylist
 {
     private readonly Script script;
@@ -123,7 +123,12 @@ public class ScriptPlaylist
         {
             var line = script.Lines[index].Trim();
             if (line.Length == 0 || line[0] == '#' || line[0] == ';') continue;
-            if (line[0] != '@') Debug.Log(Command.Substitute(line));
+            if (line[0] != '@')
+            {
+                // A printed line takes the frame it is shown in.
+                Debug.Log(Command.Substitute(line));
+                await UniTask.NextFrame();
+            }
             else if (Command.Parse(line) is Command command) await command.ExecuteAsync();
         }
     }

@@ -64,6 +64,20 @@ public readonly struct UniTask
     }
 
     public static UniTask CompletedTask => default;
+
+    // Resumes in the next frame.
+    public static UniTask NextFrame()
+    {
+        var source = new UniTaskPromise<bool>();
+        Action<float> tick = null;
+        tick = _ =>
+        {
+            UnityHost.Ticked -= tick;
+            source.SetResult(true);
+        };
+        UnityHost.Ticked += tick;
+        return new UniTask(new UniTask<bool>(source));
+    }
     public static UniTask<T> FromResult<T>(T value) => new UniTask<T>(value);
     public UniTask<bool>.Awaiter GetAwaiter() => Inner.GetAwaiter();
     public void Forget() => Inner.Forget();
