@@ -146,11 +146,14 @@ namespace Start
             var text = go.GetComponentInChildren<Text>()?.text ?? go.GetComponentInChildren<TMPro.TMP_Text>()?.text;
             var ui = go.GetComponent<CustomUI>();
             var bar = go.GetComponent<ProgressBarPro>();
+            var scroll = go.GetComponent<ScrollRect>();
             Console.WriteLine($"[show] {name} active={go.activeInHierarchy} pos={go.transform.position}"
                 + (sprite != null ? $" sprite={sprite.sprite?.name} shown={sprite.enabled} alpha={sprite.material.color.a:0.##} tint={sprite.color.r:0.##}" : "")
                 + (image != null ? $" image={image.sprite?.name}" : "")
                 + (ui != null ? $" visible={ui.Visible}" : "")
+                + (ui is ISaveLoadUI saveLoad ? $" mode={saveLoad.PresentationMode}" : "")
                 + (bar != null ? $" value={bar.Value:0.##}" : "")
+                + (scroll != null ? $" scroll={scroll.verticalNormalizedPosition:0.##}" : "")
                 + (text != null ? $" text=\"{text}\"" : ""));
         }
     }

@@ -88,13 +88,16 @@ namespace Tests
             Assert.Contains("ERROR: nodeid not found in pre-defined [nodePosMap] : nowhere", log);
         }
 
-        // J33: @chat Cmd:kidoku marks the last chat message read; no Cmd is an error.
+        // J33: @chat Cmd:kidoku marks the last chat message read, scroll_down and scroll_up move to the bottom and
+        // the top; no Cmd is an error.
         [Fact]
         public void ChatCommandReachesThePrinter()
         {
-            var log = new Game().Play("@chat Cmd:kidoku", "show Kidoku2", "show Kidoku1", "@chat");
+            var log = new Game().Play("@chat Cmd:kidoku", "show Kidoku2", "show Kidoku1", "@chat Cmd:scroll_down", "show ChatPrinter",
+                "@chat Cmd:scroll_up", "show ChatPrinter", "@chat");
             Assert.Contains("active=True", Game.Shown(log, "Kidoku2"));
             Assert.Contains("No object Kidoku1", log);
+            Assert.Equal(new[] { "scroll=0", "scroll=1" }, TitleTests.AllShown(log, "ChatPrinter").Select(l => l.Split(' ').Last(w => w.StartsWith("scroll="))));
             Assert.Contains("ERROR: Cmd not defined in @chat command", log);
         }
 

@@ -65,7 +65,7 @@ namespace Tests
         }
 
         // J4: hidden at a start with no save; quitting on the trip saves (J1: by SyncSaveStateManager);
-        // at the next start it shows and opens the save-load UI.
+        // at the next start it shows and opens the save-load UI in QuickLoad mode.
         [Fact]
         public void ContinueShowsOnceASaveExists()
         {
@@ -74,7 +74,7 @@ namespace Tests
             Assert.Contains("Game saved to slot QuickSave1", first);
             var log = game.Play("show ContinueButton", "click ContinueButton", "show SaveLoadUI");
             Assert.Contains("active=True", Game.Shown(log, "ContinueButton"));
-            Assert.Contains("visible=True", Game.Shown(log, "SaveLoadUI"));
+            Assert.Contains("visible=True mode=QuickLoad", Game.Shown(log, "SaveLoadUI"));
         }
 
         // J5: hidden with no save; once saved, its click hides the title and returns to the saved trip.

@@ -180,7 +180,7 @@ namespace Tests
         }
 
         // J20: settings freeze the map (cover on, trip camera and buttons off) until closed; the side menu hides the
-        // novel controls in trip mode; the save-load UI hides the trip camera.
+        // novel controls in trip mode; the save-load UI opens in QuickLoad mode and hides the trip camera.
         [Fact]
         public void TripMenusFreezeTheMap()
         {
@@ -195,7 +195,7 @@ namespace Tests
             Assert.Contains("shown=False", s[6]);
             Assert.Contains("visible=True", s[7]);
             Assert.Equal("No object AdvControlPanel", s[8]);
-            Assert.Contains("visible=True", s[9]);
+            Assert.Contains("visible=True mode=QuickLoad", s[9]);
             Assert.Equal("No object TripCamera", s[10]);
             Assert.Equal((-7f, -4f), Pos(s[11]));
         }
