@@ -13,12 +13,12 @@ namespace Peldavo
     {
         [SerializeField] private RawImage thumbnailImage = default;
 
-        public CGSlotData SlotData { get; private set; }
+        private CGSlotData slotData;
         private CGViewerPanel viewerPanel;
 
         public async void Bind(CGSlotData slotData, CGViewerPanel viewerPanel)
         {
-            this.SlotData = slotData;
+            this.slotData = slotData;
             this.viewerPanel = viewerPanel;
             thumbnailImage.texture = await slotData.LoadTextureAsync(0);
         }
@@ -26,7 +26,7 @@ namespace Peldavo
         protected override void OnButtonClick()
         {
             base.OnButtonClick();
-            viewerPanel.Show(SlotData);
+            viewerPanel.Show(slotData);
         }
     }
 }

@@ -114,15 +114,7 @@ public class ParameterAliasAttribute(string alias) : Attribute
 public class ExpressionFunctionsAttribute : Attribute { }
 
 [AttributeUsage(AttributeTargets.Field)]
-public class ManagedTextAttribute(string category = "Uncategorized") : Attribute
-{
-    public string Category { get; } = category;
-}
+public class ManagedTextAttribute(string category = "Uncategorized") : Attribute { }
 
 [AttributeUsage(AttributeTargets.Field)]
-public class ResourcePopupAttribute(string category, string pathPrefix = null, string emptyOption = null) : Attribute
-{
-    public string Category { get; } = category;
-    public string PathPrefix { get; } = pathPrefix;
-    public string EmptyOption { get; } = emptyOption;
-}
+public class ResourcePopupAttribute(string category, string pathPrefix = null, string emptyOption = null) : Attribute { }

@@ -200,14 +200,12 @@ public class CGSlotData
 // Shows a CG slot: loads its textures and shows the first on the RawImage under the panel (if there is one).
 public class CGViewerPanel : CustomUI
 {
-    public CGSlotData CurrentSlot { get; private set; }
     public List<Texture2D> Textures { get; } = new();
 
     public virtual void Show(CGSlotData slotData) => ShowAsync(slotData).Forget();
 
-    public async UniTask ShowAsync(CGSlotData slotData)
+    private async UniTask ShowAsync(CGSlotData slotData)
     {
-        CurrentSlot = slotData;
         Textures.Clear();
         for (int i = 0; i < slotData.TexturePaths.Count; i++) Textures.Add(await slotData.LoadTextureAsync(i));
         var image = GetComponentInChildren<RawImage>();

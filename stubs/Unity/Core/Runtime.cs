@@ -1,44 +1,23 @@
-// Stand-in for Unity's Debug, Application (log event, OpenURL), Time, Screen, Input, KeyCode, SendMessageOptions and script attributes (UnityEngine), written for this game's calls.
+// Stand-in for Unity's Debug, Application (OpenURL), Time, Screen, Input, KeyCode, SendMessageOptions and script attributes (UnityEngine), written for this game's calls.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum LogType
-    {
-        Error,
-        Assert,
-        Warning,
-        Log,
-        Exception
-    }
-
-    // One console line each (errors "ERROR: ", warnings "WARNING: "), also raised as Application.logMessageReceived.
+    // One console line each (errors "ERROR: ", warnings "WARNING: ").
     public static class Debug
     {
-        public static void Log(object message) => Write(LogType.Log, message, "");
-        public static void LogWarning(object message) => Write(LogType.Warning, message, "");
-        public static void LogError(object message) => Write(LogType.Error, message, "");
+        public static void Log(object message) => Write("", message);
+        public static void LogWarning(object message) => Write("WARNING: ", message);
+        public static void LogError(object message) => Write("ERROR: ", message);
 
-        public static void LogException(Exception exception) =>
-            Write(LogType.Exception, $"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "");
+        public static void LogException(Exception exception) => Write("ERROR: ", $"{exception.GetType().Name}: {exception.Message}");
 
-        static void Write(LogType type, object message, string stackTrace)
-        {
-            string text = message?.ToString() ?? "Null";
-            Console.Out.WriteLine((type == LogType.Log ? "" : type == LogType.Warning ? "WARNING: " : "ERROR: ") + text);
-            Application.Raise(text, stackTrace, type);
-        }
+        static void Write(string prefix, object message) => Console.Out.WriteLine(prefix + (message?.ToString() ?? "Null"));
     }
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
-
-        internal static void Raise(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
-
         // Nothing is opened here: the url is logged.
         public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
     }

@@ -9,7 +9,6 @@ namespace UnityEngine
         Action<AsyncOperation> done;
 
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1f : 0f;
 
         // A handler added after the operation is done runs at once.
         public event Action<AsyncOperation> completed

@@ -46,7 +46,6 @@ namespace UnityEngine
 
         public static string ResourcesRoot { get; set; }
         public static string PlayerPrefsPath { get; set; }
-        public static bool HasQuit { get; private set; }
         public static event Action<float> Ticked;
 
         // Installs the single-thread synchronization context and runs the [RuntimeInitializeOnLoadMethod] methods.
@@ -115,7 +114,6 @@ namespace UnityEngine
             foreach (var b in Behaviours().Where(b => b.live)) Send(b, "OnApplicationQuit");
             foreach (var g in GameObject.all.Where(g => g.parentGo == null).ToList()) DestroyNow(g);
             Drain();
-            HasQuit = true;
         }
 
         static List<MonoBehaviour> Behaviours() =>
