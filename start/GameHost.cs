@@ -86,10 +86,14 @@ namespace Start
             return true;
         }
 
-        // An active object by name, else a button whose label text is that name.
+        // An active object by name (NAME#N: the Nth active one), else a button whose label text is that name.
         static GameObject Find(string name)
         {
-            var go = GameObject.Find(name);
+            var hash = name.LastIndexOf('#');
+            var go = hash > 0 && int.TryParse(name.Substring(hash + 1), out var n)
+                ? UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                    .Where(g => g.name == name.Substring(0, hash)).ElementAtOrDefault(n - 1)
+                : GameObject.Find(name);
             if (go == null)
             {
                 var label = UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == name);
@@ -99,7 +103,12 @@ namespace Start
             return go;
         }
 
-        static Vector3 ScreenPoint(GameObject go) => Camera.main.WorldToScreenPoint(go.transform.position);
+        // Null, logged, while no camera shows the map (a menu hides it): the mouse reaches nothing.
+        static Vector3? ScreenPoint(GameObject go)
+        {
+            if (Camera.main == null) Debug.Log("No main camera: the mouse reaches nothing");
+            return Camera.main?.WorldToScreenPoint(go.transform.position);
+        }
 
         static void Click(string name)
         {
@@ -107,7 +116,7 @@ namespace Start
             if (go == null) return;
             if (go.GetComponent<Collider2D>() != null && go.GetComponent<Button>() == null)
             {
-                UnityHost.ClickMouse(ScreenPoint(go));
+                if (ScreenPoint(go) is Vector3 point) UnityHost.ClickMouse(point);
             }
             else if (!UnityHost.ClickUI(go))
             {
@@ -118,7 +127,7 @@ namespace Start
         static void Hover(string name)
         {
             var go = Find(name);
-            if (go != null) UnityHost.MoveMouse(ScreenPoint(go));
+            if (go != null && ScreenPoint(go) is Vector3 point) UnityHost.MoveMouse(point);
         }
 
         static void Enter(string field, string text)
@@ -143,6 +152,7 @@ namespace Start
             if (go == null) return;
             var sprite = go.GetComponent<SpriteRenderer>();
             var image = go.GetComponent<Image>();
+            var raw = go.GetComponentInChildren<RawImage>();
             var text = go.GetComponentInChildren<Text>()?.text ?? go.GetComponentInChildren<TMPro.TMP_Text>()?.text;
             var ui = go.GetComponent<CustomUI>();
             var bar = go.GetComponent<ProgressBarPro>();
@@ -150,6 +160,7 @@ namespace Start
             Console.WriteLine($"[show] {name} active={go.activeInHierarchy} pos={go.transform.position}"
                 + (sprite != null ? $" sprite={sprite.sprite?.name} shown={sprite.enabled} alpha={sprite.material.color.a:0.##} tint={sprite.color.r:0.##}" : "")
                 + (image != null ? $" image={image.sprite?.name}" : "")
+                + (raw != null ? $" texture={raw.texture?.name}" : "")
                 + (ui != null ? $" visible={ui.Visible}" : "")
                 + (ui is ISaveLoadUI saveLoad ? $" mode={saveLoad.PresentationMode}" : "")
                 + (bar != null ? $" value={bar.Value:0.##}" : "")

@@ -34,12 +34,14 @@ namespace Tests
             Assert.Contains("Toast: 初めの一歩", log);
         }
 
-        // J29: a category shows only its tracks; play stops the last track, plays the chosen one and describes it.
+        // J29: a category shows only its tracks, also after a locale change; play stops the last track, plays the chosen
+        // one and describes it.
         [Fact]
         public void MusicRoomPlaysATrack()
         {
             var log = Extras().Play("click MusicRoomButton", "click Category02", "show santa_132", "show anime_01_loop",
-                "click anime_01_loop", "click anime_03_loop", "show BgmDescription", "@toast {LastPlayedBGM}", "locale ja", "show Category02");
+                "click anime_01_loop", "click anime_03_loop", "show BgmDescription", "@toast {LastPlayedBGM}", "locale ja", "show Category02",
+                "click Category01", "show anime_01_loop");
             Assert.Contains("No object santa_132", log);
             Assert.Contains("active=True", Game.Shown(log, "anime_01_loop"));
             Assert.Contains("Stopped BGM Music/anime_01_loop", log);
@@ -48,15 +50,20 @@ namespace Tests
             Assert.Contains("Category: GTK", log);
             Assert.Contains("Toast: Music/anime_03_loop", log);
             Assert.Contains("text=\"ジーティーケー\"", Game.Shown(log, "Category02"));
+            Assert.Contains("No object anime_01_loop", log);
         }
 
-        // J30: located CGs grouped into the defined slots; a slot opens in the viewer.
+        // J30: located CGs grouped into the defined slots; each slot opens in the viewer.
         [Fact]
         public void GalleryOpensASlot()
         {
-            var log = Extras().Play("click GalleryButton", "click CGSlot(Clone)", "show CGViewer");
+            var log = Extras().Play("click GalleryButton", "click CGSlot(Clone)", "show CGViewer", "show CGSlot(Clone)#2",
+                "click CGSlot(Clone)#2", "show CGViewer");
             Assert.Contains("CG viewer shows title_cg: title_cg\n", log.Replace("\r", ""));
-            Assert.Contains("visible=True", Game.Shown(log, "CGViewer"));
+            Assert.Contains("texture=title_cg visible=True", log);
+            Assert.Contains("texture=yule_eld_hichi_close_01 text=", Game.Shown(log, "CGSlot(Clone)#2"));
+            Assert.Contains("CG viewer shows yule_eld_hichi_far_01:", log);
+            Assert.Contains("texture=yule_eld_hichi_close_01 visible=True", Game.Shown(log, "CGViewer"));
             Assert.DoesNotContain("stray_cg", log);
         }
 

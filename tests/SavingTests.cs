@@ -17,6 +17,20 @@ namespace Tests
             Assert.Contains("pos=(-7.00, -4.00, 2.00)", Game.Shown(log, "car"));
         }
 
+        // J24: the trip map reloaded while open (@qload on the map) stays in trip mode: locale relabels it, the quit
+        // saves the trip, and the next game's @qload brings the car back.
+        [Fact]
+        public void TripReloadedOnTheMapStaysInTripMode()
+        {
+            var game = new Game();
+            game.Play("click StartTripButton", "wait 1", "right", "wait 2", "quit");
+            var log = game.Play("click StartTripButton", "wait 1", "@qload", "wait 2", "locale ja", "wait 1", "show CalendarMonthText", "quit");
+            Assert.Contains("text=\"12月\"", Game.Shown(log, "CalendarMonthText"));
+            Assert.Contains("Save state local : [Trip mode] Level: SOLO", log);
+            log = game.Play("@qload", "wait 2", "show car");
+            Assert.Contains("pos=(-7.00, -4.00, 2.00)", Game.Shown(log, "car"));
+        }
+
         // J24: loading a novel save while on the trip map unloads TripScene and goes on with the story.
         [Fact]
         public void NovelSaveLeavesTheTripMap()

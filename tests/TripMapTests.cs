@@ -180,13 +180,16 @@ namespace Tests
         }
 
         // J20: settings freeze the map (cover on, trip camera and buttons off) until closed; the side menu hides the
-        // novel controls in trip mode; the save-load UI opens in QuickLoad mode and hides the trip camera.
+        // novel controls in trip mode; the save-load UI opens in QuickLoad mode and hides the trip camera. A map click
+        // under a menu reaches nothing; once closed, it visits the spot.
         [Fact]
         public void TripMenusFreezeTheMap()
         {
-            var s = Seen(Drive(new Game(), Start + "|click TripSettingsButton|show SettingsUI|show TripCamera|show CoverArea|show UICanvas|right|show car"
-                + "|click SettingsUIClose|show TripCamera|show CoverArea|click TripMenuButton|show SideMenuUI|show AdvControlPanel|click SideMenuUIClose"
-                + "|click TripSaveButton|show SaveLoadUI|show TripCamera|click SaveLoadUIClose|right|show car"));
+            var log = Drive(WithEvents("vik"), Start + "|click TripSettingsButton|show SettingsUI|show TripCamera|show CoverArea|show UICanvas"
+                + "|click vik|hover vik|right|show car|click SettingsUIClose|show TripCamera|show CoverArea|click TripMenuButton|show SideMenuUI"
+                + "|show AdvControlPanel|click SideMenuUIClose|click TripSaveButton|show SaveLoadUI|show TripCamera|click vik|click SaveLoadUIClose"
+                + "|right|show car|click vik");
+            var s = Seen(log);
             Assert.Contains("visible=True", s[0]);
             Assert.Equal(new[] { "No object TripCamera", "No object UICanvas" }, new[] { s[1], s[3] });
             Assert.Contains("shown=True", s[2]);
@@ -198,6 +201,7 @@ namespace Tests
             Assert.Contains("visible=True mode=QuickLoad", s[9]);
             Assert.Equal("No object TripCamera", s[10]);
             Assert.Equal((-7f, -4f), Pos(s[11]));
+            Assert.Equal(new[] { "event vik" }, Played(log));
         }
 
         // J21: icons by spot state, counts and the car pointer (map -12.8..12.8 x -7.2..7.2 on a 1280 x 720 panel);

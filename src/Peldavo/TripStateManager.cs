@@ -237,6 +237,8 @@ namespace Peldavo {
       localizeManager.OnLocaleChanged += HandleLanguageChanged;
 
       InitTripSingletonCarState();
+      // TripScene is only loaded for trip mode; the old map's OnDisable cleared the flag.
+      TripSingleton.Instance.Wrapper.isInTripMode = true;
       InitSpotAndCarPositionFromSave();
       InitEventTrigger();
       InitTripProgressBar();

@@ -219,6 +219,11 @@ namespace Peldavo
             // picks its category.
             if (this.dict == null || reset)
             {
+                if (this.dict != null)
+                {
+                    foreach (var oldButton in this.dict.Values)
+                        if (oldButton != null) Destroy(oldButton.gameObject);
+                }
                 this.dict = new Dictionary<string, YuleBgmPlayButton>();
                 foreach (var category in this.categoryToBgmList.Keys)
                 {

@@ -69,9 +69,11 @@ public readonly struct UniTask
     public static UniTask NextFrame()
     {
         var source = new UniTaskPromise<bool>();
+        int frame = Time.frameCount;
         Action<float> tick = null;
         tick = _ =>
         {
+            if (Time.frameCount == frame) return;
             UnityHost.Ticked -= tick;
             source.SetResult(true);
         };
