@@ -126,9 +126,6 @@ namespace Peldavo
 
         private protected void OnMouseExit()
         {
-            if (!TripSingleton.Instance.isGameInteractable)
-                return;
-
             if (!isInteractive)
             {
                 return;

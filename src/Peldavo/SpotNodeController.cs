@@ -361,7 +361,7 @@ namespace Peldavo
                 })
                 .Append(this.spriteRenderer.transform.DOShakeRotation(0.3f, 90f, 10, 90f, true, ShakeRandomnessMode.Full))
                 .Join(this.spriteRenderer.material.DOFade(0f, 0.3f))
-                .OnPlay(() =>
+                .AppendCallback(() =>
                 {
                     Debug.Log("middle complete " + gameObject.name);
                     

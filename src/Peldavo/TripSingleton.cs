@@ -357,7 +357,7 @@ namespace Peldavo
                 {
                     foreach (var item in list)
                     {
-                        spotStateMap.Add(item.nodeid, (NodeState)item.state);
+                        spotStateMap[item.nodeid] = (NodeState)item.state;
                     }
                     Debug.Log("Load global state for trip mode");
                 }

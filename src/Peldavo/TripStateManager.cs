@@ -200,6 +200,9 @@ namespace Peldavo {
              if (uiManager.GetUI<Naninovel.UI.ISaveLoadUI>() != null) {
               uiManager.GetUI<Naninovel.UI.ISaveLoadUI>().OnVisibilityChanged -= HandleNaniUIVisible;
             }
+            foreach (var ui in new IManagedUI[] { uiManager.GetUI<ISettingsUI>(), uiManager.GetUI<YuleSideMenuUIManager>(), uiManager.GetUI<ISaveLoadUI>(), uiManager.GetUI<YuleTripStateUIManager>() }) {
+              if (ui != null) ui.OnVisibilityChanged -= OnUIChanged;
+            }
         }
         
         if (TripSingleton.Instance.Wrapper.isInTripMode) {

@@ -14,6 +14,7 @@ namespace Peldavo
 
         private void Init()
         {
+            Engine.OnInitializationFinished -= Init;
             var localeName = Engine.GetService<ILocalizationManager>()?.SelectedLocale;
             Debug.Log("Current locale : " + localeName);
         }

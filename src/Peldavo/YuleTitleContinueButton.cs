@@ -21,6 +21,8 @@ namespace Peldavo
             base.Awake();
 
             stateManager = Engine.GetService<IStateManager>();
+            stateManager.GameSlotManager.OnSaved += ControlInteractability;
+            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
             uiManager = Engine.GetService<IUIManager>();
         }
         protected override void Start()
@@ -30,16 +32,9 @@ namespace Peldavo
             ControlInteractability(null);
         }
 
-        protected override void OnEnable()
+        protected override void OnDestroy()
         {
-            base.OnEnable();
-            stateManager.GameSlotManager.OnSaved += ControlInteractability;
-            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
-        }
-
-        protected override void OnDisable()
-        {
-            base.OnDisable();
+            base.OnDestroy();
             stateManager.GameSlotManager.OnSaved -= ControlInteractability;
             stateManager.GameSlotManager.OnDeleted -= ControlInteractability;
         }
@@ -59,9 +54,8 @@ namespace Peldavo
         }
 
         /// <summary>
-        /// slotId is ignored, and the whole object is deactivated rather than disabled. Because
-        /// deactivating runs OnDisable, the save and delete handlers are removed until the object
-        /// is enabled again.
+        /// slotId is ignored, and the whole object is deactivated rather than disabled. The save and
+        /// delete handlers stay registered while it is inactive, so a later save shows it again.
         /// </summary>
         private void ControlInteractability(string slotId)
         {

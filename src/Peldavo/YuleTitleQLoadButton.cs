@@ -19,6 +19,8 @@ namespace Peldavo {
         {
             base.Awake();
             stateManager = Engine.GetService<Naninovel.IStateManager>();
+            stateManager.GameSlotManager.OnSaved += ControlInteractability;
+            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
             uiManager = Engine.GetService<Naninovel.IUIManager>();
         }
 
@@ -30,18 +32,9 @@ namespace Peldavo {
             ControlInteractability(null);
         }
 
-        protected override void OnEnable()
+        protected override void OnDestroy()
         {
-            base.OnEnable();
-            // Deactivating the object runs OnDisable, so once hidden the button stops listening
-            // until something enables it again.
-            stateManager.GameSlotManager.OnSaved += ControlInteractability;
-            stateManager.GameSlotManager.OnDeleted += ControlInteractability;
-        }
-
-        protected override void OnDisable()
-        {
-            base.OnDisable();
+            base.OnDestroy();
             stateManager.GameSlotManager.OnSaved -= ControlInteractability;
             stateManager.GameSlotManager.OnDeleted -= ControlInteractability;
         }

@@ -112,7 +112,7 @@ namespace DG.Tweening
         {
             foreach (var s in steps)
             {
-                if (s.tw.target == null)
+                if (s.tw.target == null && !s.tw.callback)
                 {
                     playing = false;
                     killed = true;
@@ -153,7 +153,7 @@ namespace DG.Tweening
         {
             foreach (var (at, tw) in steps)
             {
-                if (t < at || tw.done || tw.target == null)
+                if (t < at || tw.done || (tw.target == null && !tw.callback))
                     continue;
                 if (!tw.captured)
                 {
@@ -173,7 +173,7 @@ namespace DG.Tweening
         internal float duration;
         internal Action capture;
         internal Action<float> apply;
-        internal bool captured, done;
+        internal bool captured, done, callback;
         internal Ease ease = Ease.Linear;
 
         internal Tweener(UnityEngine.Object target, float duration, Action capture, Action<float> apply)
@@ -231,6 +231,10 @@ namespace DG.Tweening
         public static Sequence Append(this Sequence s, Tween t) => s.Add(t, false);
 
         public static Sequence Join(this Sequence s, Tween t) => s.Add(t, true);
+
+        // A zero-length step that fires the callback once the sequence reaches it.
+        public static Sequence AppendCallback(this Sequence s, TweenCallback callback) =>
+            s.Add(new Tweener(null, 0, () => { }, f => { if (f >= 1) callback(); }) { callback = true }, false);
 
         public static T SetEase<T>(this T t, Ease ease) where T : Tweener
         {

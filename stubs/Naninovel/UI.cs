@@ -117,6 +117,8 @@ public class ScriptableButton : MonoBehaviour
         if (UIComponent != null) UIComponent.onClick.RemoveListener(OnButtonClick);
     }
 
+    protected virtual void OnDestroy() { }
+
     protected virtual void OnButtonClick() => Debug.Log($"{name} clicked.");
 }
 
