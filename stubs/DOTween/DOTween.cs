@@ -64,8 +64,8 @@ namespace DG.Tweening
     public abstract class Tween
     {
         internal readonly List<(float at, Tweener tw)> steps = new List<(float at, Tweener tw)>();
-        internal bool playing = true, playPending = true, started, killed, inSequence, autoKill = true;
-        internal TweenCallback onStart, onPlay, onComplete, onRewind;
+        internal bool playing = true, started, killed, inSequence, autoKill = true;
+        internal TweenCallback onStart, onComplete, onRewind;
         private float elapsed;
 
         internal float Duration
@@ -86,7 +86,7 @@ namespace DG.Tweening
         {
             if (killed)
                 return;
-            Begin(false);
+            Begin();
             Finish();
         }
 
@@ -104,7 +104,7 @@ namespace DG.Tweening
                 tw.done = false;
             }
             elapsed = 0;
-            playing = playPending = true;
+            playing = true;
             DOTween.Play(this);
         }
 
@@ -119,7 +119,7 @@ namespace DG.Tweening
                     return;
                 }
             }
-            Begin(true);
+            Begin();
             elapsed += dt;
             if (elapsed >= Duration)
                 Finish();
@@ -127,16 +127,13 @@ namespace DG.Tweening
                 Goto(elapsed);
         }
 
-        private void Begin(bool play)
+        private void Begin()
         {
             if (!started)
             {
                 started = true;
                 onStart?.Invoke();
             }
-            if (playPending && play)
-                onPlay?.Invoke();
-            playPending = false;
         }
 
         private void Finish()
@@ -251,12 +248,6 @@ namespace DG.Tweening
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onStart = action;
-            return t;
-        }
-
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.onPlay = action;
             return t;
         }
 
