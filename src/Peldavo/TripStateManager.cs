@@ -323,7 +323,7 @@ namespace Peldavo {
         }
 
           if (nodeMap.ContainsKey(roadid)) {
-            return ((Component)nodeMap[roadid]).gameObject.transform.position;
+            return nodeMap[roadid].gameObject.transform.position;
           }
           Vector3 startPos = new Vector3(-9.7f,-6.4f,0);
           Debug.LogError($"Road id not found : [{roadid}] set default pos : {startPos}");

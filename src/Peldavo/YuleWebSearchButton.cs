@@ -33,7 +33,7 @@ namespace Peldavo
 
             // Escaping keeps spaces and quotes in the tip from breaking the query or closing the
             // quoted argument early.
-            string search = "@openURL \"https://www.google.com/search?q=" + UnityWebRequest.EscapeURL("" + searchString) + "\"";
+            string search = "@openURL \"https://www.google.com/search?q=" + UnityWebRequest.EscapeURL(searchString) + "\"";
             Debug.Log(search);
 
 
