@@ -44,7 +44,7 @@ namespace Peldavo
             }
         }
 
-        void FixVolumn()
+        void FixVolume()
         {
             if (audioManager == null)
             {
@@ -67,7 +67,7 @@ namespace Peldavo
 
         void PlaySound(string clipName)
         {
-            FixVolumn();
+            FixVolume();
             if (audioMap.ContainsKey(clipName) && audioMap[clipName] != null)
             {
                 AudioClip clip = audioMap[clipName];

@@ -76,9 +76,9 @@ namespace Peldavo
                 }
                 else
                 {
-                    var tempacolor = this.spriteRenderer.material.color;
-                    tempacolor.a = 0f;
-                    this.spriteRenderer.material.color = tempacolor;
+                    var color = this.spriteRenderer.material.color;
+                    color.a = 0f;
+                    this.spriteRenderer.material.color = color;
                 }
             }  
         }

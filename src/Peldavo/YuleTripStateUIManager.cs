@@ -14,7 +14,7 @@ namespace Peldavo
 
     public GameObject FoundText;
     public GameObject VisitText;    
-    private RectTransform carAni;
+    private RectTransform carPointer;
     
     private void Awake()
     {
@@ -97,23 +97,23 @@ namespace Peldavo
 
     public void SetCarPointer(Vector3 carPosNormal) {
 
-      if (carAni == null) {
+      if (carPointer == null) {
 
         foreach (RectTransform rt in this.gameObject.GetComponentsInChildren<RectTransform>()) 
         {
           if (rt.name == "CarPointer") {
-            carAni = rt;
+            carPointer = rt;
             break;
           }
         }
       }
-      if (carAni == null) {
+      if (carPointer == null) {
         Debug.LogError("Pointer Animator is null. [CarPointer] not found");
         return;
       }
       Vector3 car = convertToCanvasPositionFromNormalVector(carPosNormal);
-      if (Logger.isDebugEnabled) Debug.Log($"change minimap car pos {carAni.anchoredPosition} to {car}");
-      carAni.anchoredPosition = new Vector2(car.x, car.y);
+      if (Logger.isDebugEnabled) Debug.Log($"change minimap car pos {carPointer.anchoredPosition} to {car}");
+      carPointer.anchoredPosition = new Vector2(car.x, car.y);
     
     }
 
